@@ -447,7 +447,7 @@ namespace JavascriptCompactor
 				{					
 					char c = arrChars[i+1];
 					// Pushing on every '(' and popping on every ')' keeps the stack in step with
-					// nesting. Stack.Pop throws InvalidOperationException if there are more ')'
+					// nesting. Stack.Pop returns an empty string if there are more ')'
 					// than '('.
 					if ('(' == c)
 						stack1.Push(lastWord);
