@@ -232,17 +232,22 @@ namespace JavascriptCompactor
 				{
 					output.Append(arrChars[i]);
 					
+					// A backslash is copied with the char it escapes, so "\\" does not escape the quote.
 					for (i++;
-						i < maxLength && ('\'' != arrChars[i] || 
-						('\'' == arrChars[i] && i > 0 && '\\' == arrChars[i-1]));
+						i < maxLength && '\'' != arrChars[i];
 						i++)
+					{
+						if ('\\' == arrChars[i] && i < (maxLength - 1))
+							output.Append(arrChars[i++]);
 						output.Append(arrChars[i]);
+					}
 
 					// The closing quote is appended only if one was found. An unterminated string
 					// copies everything to the end of the input.
 					if (i < maxLength)
 						output.Append(arrChars[i]);
 
+					lastChar = '\'';
 					continue;
 				}
 
@@ -252,14 +257,18 @@ namespace JavascriptCompactor
 					output.Append(arrChars[i]);
 					
 					for (i++;
-						i < maxLength && ('"' != arrChars[i] || 
-						('"' == arrChars[i] && i > 0 && '\\' == arrChars[i-1]));
+						i < maxLength && '"' != arrChars[i];
 						i++)
+					{
+						if ('\\' == arrChars[i] && i < (maxLength - 1))
+							output.Append(arrChars[i++]);
 						output.Append(arrChars[i]);
+					}
 
 					if (i < maxLength)
 						output.Append(arrChars[i]);
 
+					lastChar = '"';
 					continue;
 				}
 
@@ -280,24 +289,27 @@ namespace JavascriptCompactor
 					if (Regex.IsMatch(arrChars[j].ToString(), @"[0-9a-zA-Z\$_]+"))
 						isRegularExpression = true;
 					else if (')' == arrChars[j])
-						if (Regex.IsMatch(lastPopWord, @"(for)|(while)|(if)|(switch)|(with)"))
+						if (Regex.IsMatch(lastPopWord, @"^((for)|(while)|(if)|(switch)|(with))$"))
 							isRegularExpression = false;
 						else
 							isRegularExpression = true;
 					else
 						isRegularExpression = false;
 
-					// Pattern case. Copy verbatim up to and including the next '/' not preceded by
-					// a backslash, or up to a newline.
+					// Pattern case. Copy verbatim up to and including the next unescaped '/', or up
+					// to a newline.
 					if (false == isRegularExpression)
 					{
 						output.Append(arrChars[i]);
 						
 						for (i++;
-							i < maxLength && ('\n' != arrChars[i] && '/' != arrChars[i] || 
-							('/' == arrChars[i] && i > 0 && '\\' == arrChars[i-1]));
+							i < maxLength && '\n' != arrChars[i] && '/' != arrChars[i];
 							i++)
+						{
+							if ('\\' == arrChars[i] && i < (maxLength - 1))
+								output.Append(arrChars[i++]);
 							output.Append(arrChars[i]);
+						}
 
 						if (i < maxLength)
 							output.Append(arrChars[i]);
@@ -343,9 +355,10 @@ namespace JavascriptCompactor
 					// This check also guarantees that arrChars[i + 1] below is in range.
 					if (i == (maxLength - 1))//if it's the last char
 						continue;
-					// After an operator, an opening bracket, a comma, a semicolon or a colon, the
-					// statement clearly continues, so the newline is dropped.
-					if (Regex.IsMatch(lastChar.ToString(), @"[\+\-/=\?(|&\);,:\n{\[\]]"))
+					// After an operator, an opening bracket, a comma, a semicolon, a colon or the ')'
+					// of a for, while, if, switch or with header, the statement clearly continues, so
+					// the newline is dropped.
+					if (Regex.IsMatch(lastChar.ToString(), @"[\+\-/=\?(|&;,:\n{\[]") || (')' == lastChar && Regex.IsMatch(lastPopWord, @"^((for)|(while)|(if)|(switch)|(with))$")))
 						continue;
 
 					int j = i + 1;
@@ -403,9 +416,9 @@ namespace JavascriptCompactor
 					while (j < maxLength && Regex.IsMatch(arrChars[j].ToString(), @"[\w]"))
 						k += arrChars[j++];	
 					
-					// A newline after '}' becomes ';' unless an else follows. "}\nfoo" becomes
-					// "};foo", while "}\nelse" becomes "}else".
-					if (k != "else")
+					// A newline after '}' becomes ';' unless an else, catch, finally or while follows.
+					// "}\nfoo" becomes "};foo", while "}\nelse" becomes "}else".
+					if (k != "else" && ('}' != lastChar || (k != "catch" && k != "finally" && k != "while")))
 					{
 						if ('}' == lastChar)
 						{	
@@ -445,7 +458,10 @@ namespace JavascriptCompactor
 				// can be matched.
 				if (i < maxLength-1 && !Regex.IsMatch(arrChars[i+1].ToString(), @"[\w$]"))
 				{					
-					char c = arrChars[i+1];
+					// Blanks before the paren are skipped, so "if (a)" is noted like "if(a)".
+					int n = i + 1;
+					for (; n < (maxLength - 1) && (' ' == arrChars[n] || '\t' == arrChars[n]); n++);
+					char c = arrChars[n];
 					// Pushing on every '(' and popping on every ')' keeps the stack in step with
 					// nesting. Stack.Pop returns an empty string if there are more ')'
 					// than '('.

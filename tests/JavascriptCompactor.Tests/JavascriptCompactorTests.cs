@@ -46,6 +46,7 @@ namespace JavascriptCompactor.Tests
 			Assert.Equal("var x=1;\n", Compact("var \t x = 1; // note\n"));
 			Assert.Equal("s=\"a // b \\\" c\" +t\n", Compact("s = \"a // b \\\" c\" /* note */ + t\n"));
 			Assert.Equal("s='a /* b \\' c'\n", Compact("s = 'a /* b \\' c'\n"));
+			Assert.Equal("p=\"C:\\\\\";q='a\\\\'+\"x  y\"\n", Compact("p = \"C:\\\\\"; q = 'a\\\\' + \"x  y\"\n"));
 		}
 
 		[Fact]
@@ -53,6 +54,8 @@ namespace JavascriptCompactor.Tests
 		{
 			Assert.Equal("a=b+c f(x,y);var z\n", Compact("a = b +\n  c\nf(\n  x,\n  y);\nvar z\n"));
 			Assert.Equal("if(a){b()}else{c()};d()\n", Compact("if (a) {\n  b()\n}\nelse {\n  c()\n}\nd()\n"));
+			Assert.Equal("try{a()}catch(e){}finally{};do{}while(x)\n", Compact("try {\n  a()\n}\ncatch (e) {\n}\nfinally {\n}\ndo {\n}\nwhile (x)\n"));
+			Assert.Equal("a=\"x\"\nb=f()\nc=d[0]\nif(a)b()\n", Compact("a = \"x\"\nb = f()\nc = d[0]\nif (a)\n  b()\n"));
 		}
 
 		[Fact]
@@ -60,6 +63,8 @@ namespace JavascriptCompactor.Tests
 		{
 			Assert.Equal("x=/ +x/g\n", Compact("x = / +x/g\n"));
 			Assert.Equal("if(a)/ +x/.test(s)\n", Compact("if(a) / +x/.test(s)\n"));
+			Assert.Equal("if(a)/ +x/.test(s)\n", Compact("if (a) / +x/.test(s)\n"));
+			Assert.Equal("s.replace(/\\\\/g,\"/\");t=\"u  v\"\n", Compact("s.replace(/\\\\/g, \"/\"); t = \"u  v\"\n"));
 			Assert.Equal("y=10/2\n", Compact("y = 10 / 2\n"));
 		}
 
