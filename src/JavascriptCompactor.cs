@@ -275,7 +275,7 @@ namespace JavascriptCompactor
 				// see if the char is a regular expression
 				if ('/' == arrChars[i] && i < (maxLength - 1) && '/' != arrChars[i+1] && '*' != arrChars[i+1])
 				{	
-					bool isRegularExpression = false;
+					bool isDivision = false;
 					// Walk back over spaces, tabs and newlines to find the last significant char
 					// before the slash. Clamp to 0 when the slash is the first char.
 					int j = i-1;
@@ -287,18 +287,18 @@ namespace JavascriptCompactor
 					// while, if, switch or with header, means division. The slash then falls
 					// through to normal handling below.
 					if (Regex.IsMatch(arrChars[j].ToString(), @"[0-9a-zA-Z\$_]+"))
-						isRegularExpression = true;
+						isDivision = true;
 					else if (')' == arrChars[j])
 						if (Regex.IsMatch(lastPopWord, @"^((for)|(while)|(if)|(switch)|(with))$"))
-							isRegularExpression = false;
+							isDivision = false;
 						else
-							isRegularExpression = true;
+							isDivision = true;
 					else
-						isRegularExpression = false;
+						isDivision = false;
 
 					// Pattern case. Copy verbatim up to and including the next unescaped '/', or up
 					// to a newline.
-					if (false == isRegularExpression)
+					if (false == isDivision)
 					{
 						output.Append(arrChars[i]);
 						
