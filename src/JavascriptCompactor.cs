@@ -17,7 +17,7 @@ namespace JavascriptCompactor
 		protected StringBuilder		output			= new StringBuilder();
 		protected char				lastChar		= ' ';
 		protected string			lastWord		= string.Empty;
-		protected Stack				stack1			= new Stack();
+		protected Stack				stack			= new Stack();
 		protected string			lastPopWord		= string.Empty;
 		protected NameGenerator		ng				= new NameGenerator();
 		protected Hashtable			ht				= new Hashtable();
@@ -192,7 +192,7 @@ namespace JavascriptCompactor
 		}
 
 		/// <summary>
-		/// stack1, lastPopWord and the static count are not cleared here. They carry over into the
+		/// stack, lastPopWord and the static count are not cleared here. They carry over into the
 		/// next Compact call.
 		/// </summary>
 		public void Reset()
@@ -406,19 +406,19 @@ namespace JavascriptCompactor
 						continue;
 					}
 
-					// Read the first word of the next line into k, after its indentation, to test
-					// for else.
+					// Read the first word of the next line into nextWord, after its indentation, to
+					// test for else.
 					j = i + 1;
-					string k = string.Empty;
+					string nextWord = string.Empty;
 					
 					while (j < maxLength && (arrChars[j] == ' ' || arrChars[j] == '\t'))  
 						j++;
 					while (j < maxLength && Regex.IsMatch(arrChars[j].ToString(), @"[\w]"))
-						k += arrChars[j++];	
+						nextWord += arrChars[j++];	
 					
 					// A newline after '}' becomes ';' unless an else, catch, finally or while follows.
 					// "}\nfoo" becomes "};foo", while "}\nelse" becomes "}else".
-					if (k != "else" && ('}' != lastChar || (k != "catch" && k != "finally" && k != "while")))
+					if (nextWord != "else" && ('}' != lastChar || (nextWord != "catch" && nextWord != "finally" && nextWord != "while")))
 					{
 						if ('}' == lastChar)
 						{	
@@ -466,9 +466,9 @@ namespace JavascriptCompactor
 					// nesting. Stack.Pop returns an empty string if there are more ')'
 					// than '('.
 					if ('(' == c)
-						stack1.Push(lastWord);
+						stack.Push(lastWord);
 					if (')' == c)
-						lastPopWord = stack1.Pop().ToString();
+						lastPopWord = stack.Pop().ToString();
 
 					string keyword = lastWord;
 					
@@ -491,9 +491,9 @@ namespace JavascriptCompactor
 		/// </summary>
 		public void SaveFile(string fileName)
 		{
-			StreamWriter fi = System.IO.File.CreateText(fileName);
-			fi.WriteLine(output);
-			fi.Close();
+			StreamWriter sw = System.IO.File.CreateText(fileName);
+			sw.WriteLine(output);
+			sw.Close();
 		}
 	}
 }
