@@ -223,7 +223,7 @@ namespace JavascriptCompactor
 				// Percent of this pass: at i = 50 of 200 chars this gives 25. The second bar adds
 				// 100 per earlier Compact call, so the same point in the second file (count 1)
 				// shows 125.
-				pb1.Value = System.Convert.ToInt32(((float)i / (float)maxLength) * 100);
+				pb1.Value = System.Convert.ToInt32(((float)i / maxLength) * 100);
 				// count is static, so it is shared by every instance and is not cleared by Reset.
 				pb2.Value = pb1.Value + (count * 100);
 
@@ -452,7 +452,7 @@ namespace JavascriptCompactor
 				if (Regex.IsMatch(arrChars[i].ToString(), @"[\w$]"))
 					lastWord += arrChars[i];
 				else
-					output.Append(arrChars[i].ToString());
+					output.Append(arrChars[i]);
 
 				// At the end of a word, note any '(' or ')' that follows so parenthesised headers
 				// can be matched.
@@ -470,9 +470,7 @@ namespace JavascriptCompactor
 					if (')' == c)
 						lastPopWord = stack.Pop().ToString();
 
-					string keyword = lastWord;
-					
-					output.Append(keyword);
+					output.Append(lastWord);
 					lastWord = "";
 				}
 

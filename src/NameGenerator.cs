@@ -21,7 +21,7 @@ namespace JavascriptCompactor
             {
                 // Builds base-63 digits, least significant first, so each is prepended.
                 str = chars[index % charsLength] + str;
-                index = (int)index / charsLength;
+                index = index / charsLength;
             }
             while (index > 0);
 
