@@ -348,7 +348,7 @@ namespace JavascriptCompactor
 				if ('\n' == arrChars[i])
 				{
 					// lastChar is only set to a space at construction and Reset, because blanks
-					// continue before line 405. Newlines before the first significant char are
+					// continue before lastChar is set. Newlines before the first significant char are
 					// therefore dropped.
 					if (' ' == lastChar)
 						continue;
