@@ -24,6 +24,8 @@ namespace JavascriptCompactor
 		protected Hashtable			htKeywords		= new Hashtable();
 
 		public static	int		count			= 0;
+		// The words whose ')' ends a statement header.
+		protected const string	header	= @"^((for)|(while)|(if)|(switch)|(with))$";
 		
 
 		public JavascriptCompactor(ProgressBar _pb1, ProgressBar _pb2)
@@ -289,7 +291,7 @@ namespace JavascriptCompactor
 					if (Regex.IsMatch(arrChars[j].ToString(), @"[0-9a-zA-Z\$_]+"))
 						isDivision = true;
 					else if (')' == arrChars[j])
-						if (Regex.IsMatch(lastPopWord, @"^((for)|(while)|(if)|(switch)|(with))$"))
+						if (Regex.IsMatch(lastPopWord, header))
 							isDivision = false;
 						else
 							isDivision = true;
@@ -358,7 +360,7 @@ namespace JavascriptCompactor
 					// After an operator, an opening bracket, a comma, a semicolon, a colon or the ')'
 					// of a for, while, if, switch or with header, the statement clearly continues, so
 					// the newline is dropped.
-					if (Regex.IsMatch(lastChar.ToString(), @"[\+\-/=\?(|&;,:\n{\[]") || (')' == lastChar && Regex.IsMatch(lastPopWord, @"^((for)|(while)|(if)|(switch)|(with))$")))
+					if (Regex.IsMatch(lastChar.ToString(), @"[\+\-/=\?(|&;,:\n{\[]") || (')' == lastChar && Regex.IsMatch(lastPopWord, header)))
 						continue;
 
 					int j = i + 1;
